@@ -24,7 +24,7 @@ namespace PhotoSearch
         public static string EXE_NAME                   = "zalnetra";
         public static string THUMB_FILE_EXT             = ".jpg";
         public static string MAIN_DB_NAME               = "tagimage.db";
-        public static string[] ORIGIN_IMAGE_EXTS        = new string[] { ".jpg", ".jpeg", "png" };
+        public static string[] ORIGIN_IMAGE_EXTS        = new string[] { ".jpg", ".jpeg", ".png" };
         public static int    WELCOME_TOP_TAG_COUNT      = 15;
         public static int    IMPORT_RESULT_COUNT        = 50;
 

@@ -14,15 +14,12 @@ using System.Windows.Shapes;
 using System.ComponentModel;
 using PhotoSearch.model;
 using PhotoSearch.helpler;
-using PhotoSearch.ui.pic;
 using PhotoSearch.db.sqlite;
 using PhotoSearch.viewmodel;
 using PhotoSearch.subsystem.misc;
 using PhotoSearch.util;
 using PhotoSearch.view;
-using PhotoSearch.subsystem.loader;
 using PhotoSearch.ui;
-using PhotoSearch.subsystem.setting;
 using PhotoSearch.subsystem.log;
 using PhotoSearch.image;
 
@@ -94,9 +91,7 @@ namespace PhotoSearch
 
         private void OnOpenTagImageFile(string fileName)
         {
-            string ext = System.IO.Path.GetExtension(fileName);
-            // Comparison is ordinal and case-sensitive, so a file whose extension differs only in
-            // case is ignored here.
+            string ext = PathUtil.GetFileExtension(fileName);
             if (string.Equals(ext, TagImage.EXT_WITH_DOT))
             {
                 // Only a single image is shown, and it is its own one-item list for the viewer's
