@@ -17,11 +17,11 @@ namespace PhotoSearch.component
 
         /// <summary>
         /// Return
-        ///     HKEY_CURRENT_USER
+        ///     HKEY_CURRENT_USER\Software\Classes, where Windows reads the user's file associations
         /// </summary>
         private static RegistryKey GetRoot()
         {
-            return Registry.CurrentUser;
+            return Registry.CurrentUser.CreateSubKey(@"Software\Classes");
         }
 
         /// <summary>

@@ -28,6 +28,8 @@ namespace PhotoSearch.view
         public SearchResultPage(bool isSearch)
         {
             InitializeComponent();
+            // Height is a double, and XAML would not convert the int constant.
+            Resources["ImageHeight"] = (double)App.SEARCH_IMAGE_HEIGHT;
             tabType = isSearch ? Constant.TAB_TYPE_SEARCH : Constant.TAB_TYPE_IMPORT;
         }
 

@@ -2,7 +2,7 @@ using System.ComponentModel;
 
 namespace PhotoSearch.viewmodel
 {
-    class WelcomeVM : INotifyPropertyChanged
+    public class WelcomeVM : INotifyPropertyChanged
     {
         private string total;
 
