@@ -26,7 +26,7 @@ namespace PhotoSearch.image
         /// <summary>
         /// Where the picture's bytes begin in the file.
         /// </summary>
-        public int HeaderSize { get; internal set; }
+        internal int HeaderSize { get; set; }
 
         /// <summary>
         /// "" where the key is absent.

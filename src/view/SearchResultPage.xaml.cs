@@ -45,8 +45,6 @@ namespace PhotoSearch.view
         /// </summary>
         public bool IsShowGroup { get; set; }
 
-        public event delClosed CloseInitiated;
-
         /// <summary>
         /// Null shows a "no result" text.
         /// </summary>
