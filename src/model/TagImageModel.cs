@@ -27,7 +27,6 @@ namespace PhotoSearch.model
                 }
                 return tagImage;
             }
-            set { tagImage = value; }
         }
     }
 }
