@@ -87,6 +87,7 @@ namespace PhotoSearch.Tests
             Assert.Equal(2, found.Rows.Count);
             Assert.Equal(models[0].Id, found.Rows[0]["id"].ToString());
             Assert.Equal(0, table.QueryByTag("猫 黑 " + token).Rows.Count);
+            Assert.Null(table.QueryByTag(" ，"));
             Assert.NotEqual(models[0].ImagePath, models[1].ImagePath);
             Assert.Equal(File.ReadAllBytes(png), models[1].TagImage.ImageData);
         }

@@ -99,6 +99,11 @@ namespace PhotoSearch.db.biz
 
         public DataTable QueryByTag(string tag)
         {
+            String[] tags = TagImageHelper.TagStringSplit(tag);
+            if (tags == null || tags.Length <= 0)
+            {
+                return null;
+            }
             using (SQLiteConnection connection = GetConnection())
             {
                 using (SQLiteCommand command = new SQLiteCommand())
@@ -107,7 +112,6 @@ namespace PhotoSearch.db.biz
                     connection.Open();
                     SQLiteHelper sh = new SQLiteHelper(command);
                     Dictionary<String, Object> param = new Dictionary<string, object>();
-                    String[] tags = TagImageHelper.TagStringSplit(tag);
                     string where = "";
                     int index = 0;
                     foreach (String item in tags)
@@ -126,8 +130,6 @@ namespace PhotoSearch.db.biz
                     }
                     // Liked pictures come first, then the newest ids.
                     String order = "order by like desc, id desc";
-                    // If the split gives no tags, the where clause is empty and the SQL reads
-                    // "where order by".
                     DataTable queryData = sh.Select("select * from image where " + where + " " + order, param);
                     connection.Close();
                     return queryData;
