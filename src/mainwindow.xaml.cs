@@ -212,6 +212,7 @@ namespace PhotoSearch
                     catch (Exception ex)
                     {
                         LogUtil.E(ex);
+                        Alert.CustomShow("提示", "导入失败");
                     }
                 });
             }
@@ -287,6 +288,9 @@ namespace PhotoSearch
             importImageFilesDialog.ImportSuccess += delegate(List<TagImageModel> items, EventArgs evt)
                 {
                     HideLoading();
+                    // The dialog hands on null items when its import failed.
+                    if (items == null)
+                        Alert.CustomShow("提示", "导入失败");
                     AddImportResultTab(items);
                 };
         }

@@ -32,32 +32,43 @@ namespace PhotoSearch.component
         {
             try
             {
-                //
-                //  写入后缀键值对
-                //
-                GetRoot().CreateSubKey(extension).SetValue("", progID); //".ico"，“Paint.Picture”
-
-                if (progID != null && progID.Length > 0)
+                using (RegistryKey root = GetRoot())
                 {
                     //
-                    //  写入程序
+                    //  写入后缀键值对
                     //
-                    using (RegistryKey key = GetRoot().CreateSubKey(progID)) //"Paint.Picture"
+                    using (RegistryKey extKey = root.CreateSubKey(extension))
                     {
-                        if (!StringUtil.IsEmpty(description))
-                        { //"XXXX Image"
-                            key.SetValue("", description);
-                        }
-                        if (!StringUtil.IsEmpty(icon))
-                        { //"PAINT.EXE,1"
-                            key.CreateSubKey("DefaultIcon").SetValue("", icon);
-                        }
-                        if (!StringUtil.IsEmpty(application))
-                        {//mspaint.exe \"%1\""
-                            // The path is followed by a quoted %1, so the opened file's path is
-                            // passed as one argument even with spaces. The application value is
-                            // not quoted here.
-                            key.CreateSubKey(@"Shell\Open\Command").SetValue("", application + " \"%1\""); //打开文件时执行
+                        extKey.SetValue("", progID); //".ico"，“Paint.Picture”
+                    }
+
+                    if (progID != null && progID.Length > 0)
+                    {
+                        //
+                        //  写入程序
+                        //
+                        using (RegistryKey key = root.CreateSubKey(progID)) //"Paint.Picture"
+                        {
+                            if (!StringUtil.IsEmpty(description))
+                            { //"XXXX Image"
+                                key.SetValue("", description);
+                            }
+                            if (!StringUtil.IsEmpty(icon))
+                            { //"PAINT.EXE,1"
+                                using (RegistryKey iconKey = key.CreateSubKey("DefaultIcon"))
+                                {
+                                    iconKey.SetValue("", icon);
+                                }
+                            }
+                            if (!StringUtil.IsEmpty(application))
+                            {//mspaint.exe \"%1\""
+                                // The application path and %1 are each quoted, so both stay one
+                                // argument even with spaces.
+                                using (RegistryKey commandKey = key.CreateSubKey(@"Shell\Open\Command"))
+                                {
+                                    commandKey.SetValue("", "\"" + application + "\" \"%1\""); //打开文件时执行
+                                }
+                            }
                         }
                     }
                 }
@@ -77,27 +88,34 @@ namespace PhotoSearch.component
         {
             try
             {
-                //如果不存在应用程序，直接返回false
-                if (GetRoot().OpenSubKey(progID, false) == null)
+                using (RegistryKey root = GetRoot())
                 {
-                    return false;
+                    //如果不存在应用程序，直接返回false
+                    using (RegistryKey appKey = root.OpenSubKey(progID, false))
+                    {
+                        if (appKey == null)
+                        {
+                            return false;
+                        }
+                    }
+
+                    using (RegistryKey rk = root.OpenSubKey(extension, false))
+                    {
+                        if (rk == null)
+                        {
+                            return false;
+                        }
+
+                        object value = rk.GetValue("");
+
+                        if (value == null || !Object.Equals(value, progID))
+                        {
+                            return false;
+                        }
+
+                        return true;
+                    }
                 }
-
-                RegistryKey rk = GetRoot().OpenSubKey(extension, false);
-
-                if (rk == null)
-                {
-                    return false;
-                }
-
-                object value = rk.GetValue("");
-
-                if (value == null || !Object.Equals(value, progID))
-                {
-                    return false;
-                }
-
-                return true;
             }
             catch (Exception e)
             {

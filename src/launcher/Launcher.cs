@@ -21,7 +21,7 @@ namespace PhotoSearch.launcher
             // Opening a tagged picture from Explorer starts this program with the file's path.
             if (!FileAssociation.IsAssociated(TagImage.EXT_WITH_DOT, App.EXE_NAME))
             {
-                string exePath = "\"" + Assembly.GetExecutingAssembly().Location + "\"";
+                string exePath = Assembly.GetExecutingAssembly().Location;
                 FileAssociation.Associate(TagImage.EXT_WITH_DOT, App.EXE_NAME, "猿图可搜索图片", null, exePath);
             }
         }

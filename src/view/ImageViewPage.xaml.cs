@@ -106,12 +106,13 @@ namespace PhotoSearch.view
                 urlText.Text = urlStr;
                 try
                 {
-                    // A relative or malformed link throws here. The failure is only logged, and
-                    // the link text is still shown.
+                    // A relative or malformed link throws here. The failure is logged, and the
+                    // link text is still shown with no target.
                     urlLink.NavigateUri = new Uri(urlText.Text, UriKind.Absolute);
                 }
                 catch (Exception)
                 {
+                    urlLink.NavigateUri = null;
                     LogUtil.W("图片链接格式不正确");
                 }
             }

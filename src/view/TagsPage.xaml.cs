@@ -54,7 +54,10 @@ namespace PhotoSearch.view
         private void Init() {
             
             if (DbManager.GetInstance().getTagTable().Total() <= 0) {
-                GetMainWindow().ShowLoading();  //显示加载动画
+                // The page may be closed before the rebuild ends, so the loading animation is
+                // hidden on the window it was shown on.
+                MainWindow mainWindow = GetMainWindow();
+                mainWindow.ShowLoading();  //显示加载动画
 
                 BackgroundWorkerHelper.Run(
                     (DoWorkEventHandler)((s, args) => {
@@ -62,8 +65,7 @@ namespace PhotoSearch.view
                         SyncTabAtBg();
 
                     }), (RunWorkerCompletedEventHandler)((s, args) => {
-                        // GetMainWindow returns null when the page is not hosted in MainWindow.
-                        GetMainWindow().HideLoading();
+                        mainWindow.HideLoading();
                         QueryTagAndRender();
                     }));
             } else {

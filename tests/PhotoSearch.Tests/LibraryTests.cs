@@ -6,6 +6,7 @@ using PhotoSearch.component;
 using PhotoSearch.db.sqlite;
 using PhotoSearch.launcher;
 using PhotoSearch.util;
+using Microsoft.Win32;
 using Xunit;
 
 namespace PhotoSearch.Tests
@@ -27,6 +28,11 @@ namespace PhotoSearch.Tests
             Assert.True(Directory.Exists(PathUtil.GetAppDir() + App.THUMB_SUB_PATH));
             Assert.True(File.Exists(DbUtil.GetDbFullPath()));
             Assert.True(FileAssociation.IsAssociated(".apg", App.EXE_NAME));
+            // Windows reads a user's file associations under Software\Classes.
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Classes\.apg"))
+            {
+                Assert.Equal(App.EXE_NAME, key.GetValue(""));
+            }
         }
 
         [Fact]
