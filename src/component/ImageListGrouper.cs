@@ -12,7 +12,7 @@ namespace PhotoSearch.component
     class ImageListGrouper
     {
         /// <summary>
-        /// 根据tag内容加载搜索数据，并build成SearchIamgeVM对象以返回结果
+        /// 根据tag内容加载搜索数据，并build成SearchImageVM对象以返回结果
         /// </summary>
         /// <param name="items"></param>
         /// <returns></returns>
@@ -42,14 +42,14 @@ namespace PhotoSearch.component
 
                 // The cover starts at the first liked picture. It falls back to index 0 when none
                 // is liked or the group holds a single picture.
-                int mount = 0;
+                int coverIndex = 0;
                 //找到想显示的图片，如果没有一张喜欢的，或者只有1张时默认取第0张
                 if (simList.Count > 1)
                 {
                     for (int i = 0; i < simList.Count; i++) {
                         if (simList[i].ShowImage.IsLike)
                         {
-                            mount = i;
+                            coverIndex = i;
                             break;
                         }
                     }
@@ -61,11 +61,11 @@ namespace PhotoSearch.component
                 // Tries at most 4 pictures, moving forward and wrapping to 0 at the end. For
                 // example, with 3 pictures starting at 1 it tries 1, 2, 0. It stops early on
                 // returning to the start.
-                int cc = 4;
-                int lastIndex = mount;
-                while (cc-- > 0)
+                int tryCount = 4;
+                int startIndex = coverIndex;
+                while (tryCount-- > 0)
                 {
-                    itemVM = simList[mount];
+                    itemVM = simList[coverIndex];
                     itemVM.LoadBitmapImageIfEmptyForGridView();
                     if (itemVM.BitmapImage != null)
                     {
@@ -73,16 +73,16 @@ namespace PhotoSearch.component
                     }
 
                     //沿正方向找下一个
-                    if ((simList.Count - 1) == mount)
+                    if ((simList.Count - 1) == coverIndex)
                     {
-                        mount = 0;
+                        coverIndex = 0;
                     }
                     else
                     {
-                        mount = Math.Min(simList.Count - 1, mount + 1);
+                        coverIndex = Math.Min(simList.Count - 1, coverIndex + 1);
                     }
 
-                    if (mount == lastIndex)
+                    if (coverIndex == startIndex)
                     {
                         break;
                     }
@@ -93,7 +93,7 @@ namespace PhotoSearch.component
                 {
                     // After a failed attempt the index has already moved on, so CoverIndex can
                     // point past the picture whose bitmap is used.
-                    searchImageVM.CoverIndex = mount;
+                    searchImageVM.CoverIndex = coverIndex;
                     searchImageVM.BitmapImage = itemVM.BitmapImage;
                     searchImageVM.ShowImage = itemVM.ShowImage;
                     retList.Add(searchImageVM);
