@@ -33,7 +33,7 @@ namespace PhotoSearch.db.biz
 
         protected SQLiteConnection GetConnection()
         {
-            return PhotoSearch.util.DbUtil.GetSQLiteConnection();
+            return DbUtil.GetSQLiteConnection();
         }
 
 
@@ -58,7 +58,7 @@ namespace PhotoSearch.db.biz
                     {
                         // The last row id is tied to the connection, so reading it must reuse this
                         // connection and come after the insert.
-                        lastInsert = PhotoSearch.db.sqlite.DbManager.GetInstance().GetLastRowId(connection);
+                        lastInsert = DbManager.GetInstance().GetLastRowId(connection);
                     }
                     connection.Close();
                     return lastInsert;
@@ -92,7 +92,7 @@ namespace PhotoSearch.db.biz
                             {
                                 // Ids are added in input order, one per row, and only when
                                 // getLastInsert is true.
-                                long resultId = PhotoSearch.db.sqlite.DbManager.GetInstance().GetLastRowId(connection);
+                                long resultId = DbManager.GetInstance().GetLastRowId(connection);
                                 list.Add(resultId);
                             }
                         }
@@ -146,7 +146,7 @@ namespace PhotoSearch.db.biz
         /// <summary>
         /// Drops the table only if it exists, so calling it twice is harmless.
         /// </summary>
-        public void DrapTable()
+        public void DropTable()
         {
             using (SQLiteConnection connection = GetConnection())
             {

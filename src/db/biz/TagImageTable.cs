@@ -39,13 +39,13 @@ namespace PhotoSearch.db.biz
                     SQLiteTable table = new SQLiteTable(tableName);
                     SQLiteColumnList sclist = new SQLiteColumnList()
                     {
-                        new SQLiteColumn("id", System.Data.SQLite.ColType.Integer,true,true,true,""),
-                        new SQLiteColumn("path",System.Data.SQLite.ColType.Text,false,false,true,""),
-                        new SQLiteColumn("origin_path",System.Data.SQLite.ColType.Text,false,false,true,""),
-                        new SQLiteColumn("tags",System.Data.SQLite.ColType.Text,false,false,true,""),
-                        new SQLiteColumn("like",System.Data.SQLite.ColType.Integer,false,false,true,""),
-                        new SQLiteColumn("guid",System.Data.SQLite.ColType.Text,false,false,true,""),
-                        new SQLiteColumn("create_date",System.Data.SQLite.ColType.Text,false,false,true,""),
+                        new SQLiteColumn("id", ColType.Integer,true,true,true,""),
+                        new SQLiteColumn("path",ColType.Text,false,false,true,""),
+                        new SQLiteColumn("origin_path",ColType.Text,false,false,true,""),
+                        new SQLiteColumn("tags",ColType.Text,false,false,true,""),
+                        new SQLiteColumn("like",ColType.Integer,false,false,true,""),
+                        new SQLiteColumn("guid",ColType.Text,false,false,true,""),
+                        new SQLiteColumn("create_date",ColType.Text,false,false,true,""),
                     };
                     table.Columns = sclist;
                     sh.CreateTable(table);

@@ -89,17 +89,15 @@ namespace PhotoSearch.db.biz
                     if (queryData.Rows.Count > 0)
                     {
                         // update
-                        SQLiteHelper sh1 = new SQLiteHelper(command);
                         Object id = queryData.Rows[0]["id"];
                         Dictionary<String, Object> param = new Dictionary<string, object>();
                         param.Add("@id", id);
                         param.Add("@d", DateUtil.Current());
-                        sh1.Execute("update " + tableName + " set total_count=total_count+1, modify_date=@d where id=@id",param);
+                        sh.Execute("update " + tableName + " set total_count=total_count+1, modify_date=@d where id=@id",param);
                     }
                     else
                     {
                         // insert
-                        SQLiteHelper sh1 = new SQLiteHelper(command);
                         Dictionary<String, Object> param = new Dictionary<string, object>();
                         param.Add("tag", tag);
                         String current = DateUtil.Current();
@@ -108,7 +106,7 @@ namespace PhotoSearch.db.biz
                         param.Add("total_count", 1);
                         // A new tag starts at 1 and gets the same date for create_date and
                         // modify_date.
-                        sh1.Insert(tableName, param);
+                        sh.Insert(tableName, param);
                     }
                     connection.Close();
                 } 

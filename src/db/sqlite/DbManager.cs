@@ -3,7 +3,6 @@ using PhotoSearch.util;
 using System;
 using System.Data.SQLite;
 using System.IO;
-using PhotoSearch.db.biz;
 
 namespace PhotoSearch.db.sqlite
 {
