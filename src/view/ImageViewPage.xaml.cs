@@ -127,9 +127,6 @@ namespace PhotoSearch.view
         private void ShowTagLink(String tag)
         {
             string[] arr = TagImageHelper.TagStringSplit(tag);
-            BrushConverter bc = new BrushConverter();
-            Brush foreGround = (Brush)bc.ConvertFromString("#ff0066cc");
-
             // FindResource throws if no style with this key is reachable from this control.
             Style hyperLinkStyle = this.FindResource("HyperLinkOnBlack") as Style;
            

@@ -60,22 +60,22 @@ namespace PhotoSearch.view
                 mainWindow.ShowLoading();  //显示加载动画
 
                 BackgroundWorkerHelper.Run(
-                    (DoWorkEventHandler)((s, args) => {
+                    (s, args) => {
                        
-                        SyncTabAtBg();
+                        SyncTagAtBg();
 
-                    }), (RunWorkerCompletedEventHandler)((s, args) => {
+                    }, (s, args) => {
                         mainWindow.HideLoading();
                         QueryTagAndRender();
-                    }));
+                    });
             } else {
                 QueryTagAndRender();
                 //启动后台更新
-                BackgroundWorkerHelper.Run((DoWorkEventHandler)((s, args) => {
+                BackgroundWorkerHelper.Run((s, args) => {
                    
-                    SyncTabAtBg();
+                    SyncTagAtBg();
 
-                }));
+                });
             }
 
         }
@@ -95,7 +95,6 @@ namespace PhotoSearch.view
 
             FD.Blocks.Clear();
             BrushConverter bc = new BrushConverter();
-            Brush backGround = (Brush)bc.ConvertFromString("#ff000000");
             Brush foreGround = (Brush)bc.ConvertFromString("#ffffffff");
 
             if (dt != null && dt.Rows.Count > 0) {
@@ -103,7 +102,6 @@ namespace PhotoSearch.view
                 Paragraph p = null;
                 int eachLineCount = 20;
                 int lineIdx = -1;
-                List<List<DataRow>> tagList = new List<List<DataRow>>();
                 //一行行，一个标签一个标签的添加，添加到paragraph
                 bool bigNewLine = true;
                 bool midNewLine = true;
@@ -188,7 +186,7 @@ namespace PhotoSearch.view
         /// Counts every occurrence of a tag across all images. A tag repeated inside one image's
         /// tag string counts twice.
         /// </summary>
-        private void SyncTabAtBg()
+        private void SyncTagAtBg()
         {
             //哈希表统计所有的标签，并输出到数据库
             DataTable dt = DbManager.GetInstance().getImageTable().QueryAllTag();

@@ -39,12 +39,12 @@ namespace PhotoSearch.view
             //最近搜索 || 热门
             TotalTextPara.Inlines.Add(new Run("最近使用标签:  "));
             // Recent tags come from the search table, capped at App.WELCOME_TOP_TAG_COUNT rows.
-            DataTable dt2 = DbManager.GetInstance().getTagSearchTable().QueryTop(App.WELCOME_TOP_TAG_COUNT);
+            DataTable dt = DbManager.GetInstance().getTagSearchTable().QueryTop(App.WELCOME_TOP_TAG_COUNT);
             BrushConverter bc = new BrushConverter();
-            Brush foreGround1 = (Brush)bc.ConvertFromString("#ff0066cc");
-            if (dt2 != null && dt2.Rows.Count > 0)
+            Brush foreGround = (Brush)bc.ConvertFromString("#ff0066cc");
+            if (dt != null && dt.Rows.Count > 0)
             {
-                foreach (DataRow row in dt2.Rows)
+                foreach (DataRow row in dt.Rows)
                 {
                     string tag = (string)row["tag"];
                     // Shows the formatted tag, while Tag keeps the raw string used by the search.
@@ -62,7 +62,7 @@ namespace PhotoSearch.view
             //更多
             Hyperlink allTagHyper = new Hyperlink(new Run("更多标签"));
             allTagHyper.FontSize = 15;
-            allTagHyper.Foreground = foreGround1;
+            allTagHyper.Foreground = foreGround;
             allTagHyper.Click += OnAllTagClick;
             allTagHyper.TextDecorations = null;
             AllTag.Inlines.Add(allTagHyper);
