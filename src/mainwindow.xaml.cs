@@ -261,8 +261,6 @@ namespace PhotoSearch
         private void GenerateThumbnailFile(List<TagImageModel> list)
         {
             PerfUtil.Start(string.Format("生成缩略图({0}张)", list.Count));
-            // The returned value is discarded; the timing is done by PerfUtil.
-            ProfileUtil.currentTimeMillis();
             // 生成缩略图
             foreach (TagImageModel item in list)
             {
@@ -337,7 +335,7 @@ namespace PhotoSearch
                 item.ShowImage.Tag = row["tags"].ToString();
                 item.ShowImage.ImagePath = (string)row["path"];
                 int isLike = Convert.ToInt32(row["like"]);
-                item.ShowImage.IsLike = isLike > 0 ? true : false;
+                item.ShowImage.IsLike = isLike > 0;
                 items.Add(item);
             }
             return items;
@@ -366,20 +364,20 @@ namespace PhotoSearch
             tabContent.IsShowGroup = true;
 
             // 查询
-            long start1 = ProfileUtil.currentTimeMillis();
+            long start = ProfileUtil.currentTimeMillis();
             // The query runs on the UI thread, which blocks the window for its duration.
             DataTable dt = DbManager.GetInstance().getImageTable().QueryByTag(q);
-            LogUtil.D(string.Format("QueryByTag耗时 {0}ms", ProfileUtil.currentTimeMillis() - start1));
+            LogUtil.D(string.Format("QueryByTag耗时 {0}ms", ProfileUtil.currentTimeMillis() - start));
             // 有查询结果
             if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
             {
                 List<ImageVM> items = HandleSearchResult(dt);
 
-                start1 = ProfileUtil.currentTimeMillis();
+                start = ProfileUtil.currentTimeMillis();
                 // Set before the background work so the first view does not wait on thumbnail
                 // generation.
                 tabContent.SetItems(items);
-                LogUtil.D(string.Format("tabContent.SetItems(包括加载封面)耗时 {0}ms", ProfileUtil.currentTimeMillis() - start1));
+                LogUtil.D(string.Format("tabContent.SetItems(包括加载封面)耗时 {0}ms", ProfileUtil.currentTimeMillis() - start));
                 // 在后台线程加载其他图片
                 BackgroundWorkerHelper.Run(delegate(object s, DoWorkEventArgs args)
                 {
@@ -625,7 +623,6 @@ namespace PhotoSearch
             if (ti != null)
             {
                 tabBox.Items.Remove(ti);
-                ti = null;
             }
         }
         #endregion
